@@ -1,0 +1,13 @@
+using System;
+
+namespace NezBomber.Server
+{
+    [Serializable]
+    public class CheckForNewBomb
+    {
+        public CheckForNewBomb()
+        {
+
+        }
+    }
+}
