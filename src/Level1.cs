@@ -218,7 +218,6 @@ namespace NezBomber
                 {
                     _connectedSpawn = _players[i];
                     Entity _challengerEntity = createEntity("Challenger" + i, new Vector2(_connectedSpawn.x + _tileMap.tileWidth / 2, _connectedSpawn.y + _tileMap.tileHeight / 2));
-                    _challengerEntity.addComponent(new Pathfinder(_tileMap, _challengerEntity));
                     _challengerEntity.addComponent(new Nez.BoxCollider(_tileMap.tileWidth, _tileMap.tileHeight));
 
                     // Attach Challenger animation to player entity

@@ -3,7 +3,6 @@ using Nez;
 using Nez.Sprites;
 using System;
 using System.Collections.Generic;
-using Nez.Console;
 
 namespace NezBomber
 {
@@ -80,7 +79,7 @@ namespace NezBomber
         {
             // base.Initialize must run first so Core is set up before a scene is assigned.
             base.Initialize();
-            Core.scene = new Level1();
+            Core.scene = new Menu();
         }
 
         protected override void Update(GameTime gameTime)

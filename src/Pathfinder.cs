@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Nez.AI.Pathfinding;
-using Nez.BitmapFonts;
 using Nez.Sprites;
 using Nez.Textures;
 using Nez.Tiled;
-using Nez.UI;
 using Nez;
 
 namespace NezBomber
