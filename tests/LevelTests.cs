@@ -164,11 +164,14 @@ namespace NezBomber.Tests
 
         #region ## POWER-UPS ##
 
-        [Fact]
-        public void brokenBrickDropsAPowerUpThatIsTakenOrVanishes()
+        /// <summary>
+        /// A bomb at the spawn breaks the bricks at (4,1) and (1,4), each dropping a power-up of
+        /// the kind given, which vanishes after a second.
+        /// </summary>
+        static void breakTwoBricks(int _kind)
         {
             openAlone(allBricks);
-            NezBomber.random = new Rolls(0, 5);
+            NezBomber.random = new Rolls(0, _kind);
             firePower = 3;
             bombTime = 0.2;
             burnTime = 0.2;
@@ -176,6 +179,12 @@ namespace NezBomber.Tests
             click(centre(9, 9), 3);
             teleport(3, 2);
             seconds(0.5);
+        }
+
+        [Fact]
+        public void brokenBrickDropsAPowerUpThatIsTakenOrVanishes()
+        {
+            breakTwoBricks(5);
             Assert.Equal(points(4, 1, 1, 4), tiles(collectables));
 
             teleport(4, 1);
@@ -197,14 +206,7 @@ namespace NezBomber.Tests
         [InlineData(6, 3, 5, 4, 120, 1, 5, 2, 80)]
         public void powerUpsKeepTheirCapsOrReset(int _kind, int _bombs, int _maxBombs, int _fire, int _speed, int _bombsAfter, int _maxBombsAfter, int _fireAfter, int _speedAfter)
         {
-            openAlone(allBricks);
-            NezBomber.random = new Rolls(0, _kind);
-            firePower = 3;
-            bombTime = 0.2;
-            burnTime = 0.2;
-            click(centre(9, 9), 3);
-            teleport(3, 2);
-            seconds(0.5);
+            breakTwoBricks(_kind);
 
             localPlayerBombs = _bombs;
             maxLocalPlayerBombs = _maxBombs;

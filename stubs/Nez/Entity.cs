@@ -32,7 +32,7 @@ namespace Nez
             set => transform.position = value;
         }
 
-        public Entity(string name)
+        internal Entity(string name)
         {
             this.name = name;
             transform = new Transform(this);
@@ -79,7 +79,7 @@ namespace Nez
         public Entity entity;
         public Vector2 position { get; set; }
 
-        public Transform(Entity entity)
+        internal Transform(Entity entity)
         {
             this.entity = entity;
         }
