@@ -50,19 +50,22 @@ namespace NezBomber.Tests
         [Fact]
         public void playerWalksThePathRoundTheWallsAtItsSpeed()
         {
-            openAlone(noBricks);
-            click(centre(3, 3), 1);
+            // with a challenger on the map, which must not walk the local player too
+            server(2, noBricks);
+            join();
+            openLevel().Wait();
+            click(centre(17, 3), 1);
 
             seconds(1);
-            Assert.InRange(localPlayer_Animation.entity.position.X, 50, 58);
-            Assert.Equal(36, localPlayer_Animation.entity.position.Y);
-            Assert.True(localPlayer_Animation.isAnimationPlaying(Actor.WalkRight));
-            Assert.True(localPlayer_Animation.flipX);
+            Assert.Equal(468, localPlayer_Animation.entity.position.X);
+            Assert.InRange(localPlayer_Animation.entity.position.Y, 50, 58);
+            Assert.True(localPlayer_Animation.isAnimationPlaying(Actor.WalkDown));
 
             seconds(2);
-            Assert.True(localPlayer_Animation.isAnimationPlaying(Actor.WalkDown));
+            Assert.True(localPlayer_Animation.isAnimationPlaying(Actor.WalkLeft));
+            Assert.False(localPlayer_Animation.flipX);
             seconds(2.5);
-            Assert.Equal(new Point(3, 3), playerTile());
+            Assert.Equal(new Point(17, 3), playerTile());
         }
 
         [Fact]
