@@ -14,7 +14,7 @@ namespace Nez
             ShowAllPixelPerfect
         }
 
-        static Point _designResolution = new Point(504, 504);
+        static Point _designResolution;
         Camera _camera = new Camera();
 
         public Color clearColor = Color.Black;
