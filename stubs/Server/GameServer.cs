@@ -66,9 +66,9 @@ namespace NezBomber.Server
                     new Thread(() => serve(_client)) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception _stopped) when (_stopped is SocketException || _stopped is InvalidOperationException)
             {
-                // the listener was stopped
+                // the listener was stopped, maybe before this thread first asked it
             }
         }
 
