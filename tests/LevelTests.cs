@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework;
 using Nez;
-using Nez.Sprites;
 using Nez.Tiled;
 using NezBomber.Server;
 using System.Linq;
-using System.Threading.Tasks;
 using Xunit;
 using static NezBomber.NezBomber;
 using static NezBomber.Tests.Play;

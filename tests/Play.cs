@@ -189,10 +189,14 @@ namespace NezBomber.Tests
             }
         }
 
+        static Point tileOf(Vector2 _position)
+        {
+            return new Point((int)(_position.X / 24), (int)(_position.Y / 24));
+        }
+
         public static Point playerTile()
         {
-            Vector2 _position = localPlayer_Animation.transform.position;
-            return new Point((int)(_position.X / 24), (int)(_position.Y / 24));
+            return tileOf(localPlayer_Animation.transform.position);
         }
 
         /// <summary>
@@ -200,7 +204,7 @@ namespace NezBomber.Tests
         /// </summary>
         public static Point[] tiles(System.Collections.Generic.IEnumerable<Ticker> _tickers)
         {
-            return _tickers.Select(_ticker => new Point((int)(_ticker.position.X / 24), (int)(_ticker.position.Y / 24))).Distinct().OrderBy(_tile => _tile.Y).ThenBy(_tile => _tile.X).ToArray();
+            return _tickers.Select(_ticker => tileOf(_ticker.position)).Distinct().OrderBy(_tile => _tile.Y).ThenBy(_tile => _tile.X).ToArray();
         }
 
         public static Point[] points(params int[] _coordinates)
