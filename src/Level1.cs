@@ -388,7 +388,9 @@ namespace NezBomber
                 }
             }
 
-            // Run Bomb timer check
+            // Run Bomb timer check, counting each timer down once a frame
+            foreach (Ticker _bombTicker in bombsTicking)
+                _bombTicker.timer -= Time.deltaTime;
             Entity bombTimer;
             do
             {
@@ -399,6 +401,8 @@ namespace NezBomber
             } while (bombTimer != null);
 
             // Run Burning timer check
+            foreach (Ticker _fireTicker in burningTiles)
+                _fireTicker.timer -= Time.deltaTime;
             Entity fireTimer;
             do
             {
@@ -409,6 +413,8 @@ namespace NezBomber
             } while (fireTimer != null);
 
             // Run collectables check
+            foreach (Ticker _collectableTicker in collectables)
+                _collectableTicker.timer -= Time.deltaTime;
             Entity collectableTimer;
             collectableTimer = timerCheck(collectables, entities.entitiesWithTag(tagCollectable));
             if (collectableTimer != null)
@@ -468,7 +474,6 @@ namespace NezBomber
         {
             for (int i = 0; i < _timers.Count; i++)
             {
-                _timers[i].timer -= Time.deltaTime;
                 if (_timers[i].timer <= 0)
                 {
                     foreach (Entity _entity in _entities)

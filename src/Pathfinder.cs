@@ -48,9 +48,9 @@ namespace NezBomber
                 _end = _tileMap.worldToTilePosition(Input.mousePosition, true);
                 PlayerPosition playerPosition = new PlayerPosition(_start, _end);
                 // Only search again when the click is off the player's own tile and differs from
-                // the last click, so re-clicking the same tile keeps the path. _lastEnd starts at
-                // (0,0), so a first click on tile (0,0) does not search.
-                if (_start != _end && _end != _lastEnd)
+                // the last click or the last search found no path, so re-clicking the same tile
+                // keeps the path.
+                if (_start != _end && (_end != _lastEnd || _breadthSearchPath == null))
                 {
                     _gridGraph = new UnweightedGridGraph(_tileMap, _layer, NezBomber.destructableBricks, NezBomber.bombPoints);
                     _breadthSearchPath = _gridGraph.search(_start, _end);
@@ -70,7 +70,7 @@ namespace NezBomber
 
             Vector2 moveDirection = playerPosition_Vec;
             Vector2 endVector2 = new Vector2(_end.X, _end.Y);
-            if (_breadthSearchPath != null)
+            if (_breadthSearchPath != null && !NezBomber.isLocalPlayerDead)
             {
                 for (int i = 0; i < _breadthSearchPath.Count; i++)
                 {

@@ -228,6 +228,8 @@ namespace NezBomber.Tests
             openAlone(noBricks);
             bombTime = 0.5;
             click(centre(9, 9), 3);
+            // a walk still under way when the fire reaches the player
+            click(centre(5, 1), 1);
             seconds(0.6);
 
             Assert.True(isLocalPlayerDead);
