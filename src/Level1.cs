@@ -361,7 +361,7 @@ namespace NezBomber
                             moveSpeed = 80;
                             firePower = 2;
                         }
-                        else if (_collectable is CollectableMoreFire && firePower < 5)
+                        else if (_collectable is CollectableMoreFire && firePower < maxFirePower)
                         {
                             firePower += 1;
                         }
