@@ -429,16 +429,16 @@ namespace NezBomber
             {
                 bool next = true;
 
-                Point _mouseClickOffset = _tileMap.worldToTilePosition(localPlayer_Animation.transform.position);
+                Point _bombTile = _tileMap.worldToTilePosition(localPlayer_Animation.transform.position);
 
-                System.Console.WriteLine(_mouseClickOffset);
+                System.Console.WriteLine(_bombTile);
 
-                float tileOffsetX = _mouseClickOffset.X * (_tileMap.tileWidth) + (_tileMap.tileWidth * 0.5f);
-                float tileOffsetY = _mouseClickOffset.Y * (_tileMap.tileHeight) + (_tileMap.tileHeight * 0.5f);
+                float tileOffsetX = _bombTile.X * (_tileMap.tileWidth) + (_tileMap.tileWidth * 0.5f);
+                float tileOffsetY = _bombTile.Y * (_tileMap.tileHeight) + (_tileMap.tileHeight * 0.5f);
 
-                Vector2 _mouseClickOffsetScreen = new Vector2(tileOffsetX, tileOffsetY);
+                Vector2 _bombPosition = new Vector2(tileOffsetX, tileOffsetY);
                 foreach (BombTicker _bombCheckVector in bombsTicking)
-                    if (_bombCheckVector.position == _mouseClickOffsetScreen)
+                    if (_bombCheckVector.position == _bombPosition)
                         next = false;
 
                 if (next)
@@ -447,15 +447,15 @@ namespace NezBomber
                     {
                         localPlayerBombs -= 1;
 
-                        Entity bombEntity = createEntity("bomb" + _bombNumber, _mouseClickOffsetScreen);
+                        Entity bombEntity = createEntity("bomb" + _bombNumber, _bombPosition);
 
-                        _sendingBomb = new NewBomb(_mouseClickOffset);
-                        _mouseClickOffset = new Point(_sendingBomb.x, _sendingBomb.y);
-                        bombPoints.Add(_mouseClickOffset);
+                        _sendingBomb = new NewBomb(_bombTile);
+                        _bombTile = new Point(_sendingBomb.x, _sendingBomb.y);
+                        bombPoints.Add(_bombTile);
 
                         bombEntity.tag = tagBomb;
 
-                        BombTicker _localBombTicker = new BombTicker("bomb" + _bombNumber, bombTime, _mouseClickOffsetScreen);
+                        BombTicker _localBombTicker = new BombTicker("bomb" + _bombNumber, bombTime, _bombPosition);
                         _bombNumber++;
 
                         bombsTicking.Add(_localBombTicker);
