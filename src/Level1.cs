@@ -142,7 +142,7 @@ namespace NezBomber
 
             // Challengers Spawn Positions
             for (int i = 0; i < _numberOfPlayers; i++)
-                Console.WriteLine(_startLocations.spawns[i].ToString());
+                Console.WriteLine(_startLocations.spawns[i]);
 
             Console.WriteLine();
 
@@ -167,7 +167,7 @@ namespace NezBomber
                     Point spawnDestructablePoint = _tileMap.worldToTilePosition(_getDestructableObject.objects[i].position);
 
                     // Screen coordinates are placed into tile coordinates and saved into walls
-                    destructableBricks.Add(new Point(spawnDestructablePoint.X, spawnDestructablePoint.Y));
+                    destructableBricks.Add(spawnDestructablePoint);
 
                     // Draw Destructable Brick
                     Entity brickEntity = createEntity("brick" + _brickNumber);
@@ -420,7 +420,6 @@ namespace NezBomber
             if (collectableTimer != null)
             {
                 collectableTimer.destroy();
-                collectableTimer = null;
             }
 
 
@@ -450,7 +449,6 @@ namespace NezBomber
                         Entity bombEntity = createEntity("bomb" + _bombNumber, _bombPosition);
 
                         _sendingBomb = new NewBomb(_bombTile);
-                        _bombTile = new Point(_sendingBomb.x, _sendingBomb.y);
                         bombPoints.Add(_bombTile);
 
                         bombEntity.tag = tagBomb;
