@@ -295,13 +295,13 @@ namespace NezBomber
 
             if (_sendingBomb != null)
             {
-                using (var _lastBomb = new TcpClient())
+                using (var _sendingBombClient = new TcpClient())
                 {
-                    _lastBomb.Connect("127.0.0.1", 2048);
-                    NetworkStream _lastBombStream = _lastBomb.GetStream();
-                    bfmt.Serialize(_lastBombStream, _sendingBomb);
+                    _sendingBombClient.Connect("127.0.0.1", 2048);
+                    NetworkStream _sendingBombStream = _sendingBombClient.GetStream();
+                    bfmt.Serialize(_sendingBombStream, _sendingBomb);
 
-                    _lastBomb.Close();
+                    _sendingBombClient.Close();
                 }
 
                 _sendingBomb = null;
@@ -571,10 +571,10 @@ namespace NezBomber
             // Check Destructable Tiles
             for (int j = 0; j < destructableBricks.Count; j++)
             {
-                float offsetPlayerX = destructableBricks[j].X * (_tileMap.tileWidth) + (_tileMap.tileWidth * 0.5f);
-                float offsetPlayerY = destructableBricks[j].Y * (_tileMap.tileHeight) + (_tileMap.tileHeight * 0.5f);
+                float tileOffsetX = destructableBricks[j].X * (_tileMap.tileWidth) + (_tileMap.tileWidth * 0.5f);
+                float tileOffsetY = destructableBricks[j].Y * (_tileMap.tileHeight) + (_tileMap.tileHeight * 0.5f);
 
-                Vector2 _destructableBrick = new Vector2(offsetPlayerX, offsetPlayerY);
+                Vector2 _destructableBrick = new Vector2(tileOffsetX, tileOffsetY);
 
                 if (_explosionVector == _destructableBrick)
                 {
@@ -592,12 +592,12 @@ namespace NezBomber
             }
 
             // Check Walls
-            foreach (Point _walls in walls)
+            foreach (Point _wall in walls)
             {
-                float offsetPlayerX = _walls.X * (_tileMap.tileWidth) + (_tileMap.tileWidth * 0.5f);
-                float offsetPlayerY = _walls.Y * (_tileMap.tileHeight) + (_tileMap.tileHeight * 0.5f);
+                float tileOffsetX = _wall.X * (_tileMap.tileWidth) + (_tileMap.tileWidth * 0.5f);
+                float tileOffsetY = _wall.Y * (_tileMap.tileHeight) + (_tileMap.tileHeight * 0.5f);
 
-                Vector2 _wallCheckVector = new Vector2(offsetPlayerX, offsetPlayerY);
+                Vector2 _wallCheckVector = new Vector2(tileOffsetX, tileOffsetY);
 
                 if (_explosionVector == _wallCheckVector)
                     return Tile.Wall;
@@ -699,13 +699,13 @@ namespace NezBomber
 
         private void collectionDropper(string _name, Vector2 _vector2, Texture2D _texture2D)
         {
-            Entity _bombCollectable = createEntity(_name, _vector2);
-            _bombCollectable.tag = tagCollectable;
+            Entity _collectableEntity = createEntity(_name, _vector2);
+            _collectableEntity.tag = tagCollectable;
 
-            // Get Centre Explosion Texture
+            // Attach the collectable's texture
             Sprite _collectableTexture = new Sprite(_texture2D);
             _collectableTexture.renderLayer = 0;
-            _bombCollectable.addComponent(_collectableTexture);
+            _collectableEntity.addComponent(_collectableTexture);
         }
     }
 }
