@@ -46,7 +46,6 @@ namespace NezBomber
             {
                 _start = _tileMap.worldToTilePosition(NezBomber.localPlayer_Animation.transform.position, true);
                 _end = _tileMap.worldToTilePosition(Input.mousePosition, true);
-                PlayerPosition playerPosition = new PlayerPosition(_start, _end);
                 // Only search again when the click is off the player's own tile and differs from
                 // the last click or the last search found no path, so re-clicking the same tile
                 // keeps the path.
@@ -66,10 +65,9 @@ namespace NezBomber
                 }
             }
 
-            Vector2 playerPosition_Vec = new Vector2(NezBomber.localPlayer_Animation.transform.position.X, NezBomber.localPlayer_Animation.transform.position.Y);
+            Vector2 playerPosition_Vec = NezBomber.localPlayer_Animation.transform.position;
 
             Vector2 moveDirection = playerPosition_Vec;
-            Vector2 endVector2 = new Vector2(_end.X, _end.Y);
             if (_breadthSearchPath != null && !NezBomber.isLocalPlayerDead)
             {
                 for (int i = 0; i < _breadthSearchPath.Count; i++)
@@ -116,23 +114,21 @@ namespace NezBomber
                 // (4,5) = (-1,0) gives WalkRight. A zero difference leaves walkDirection
                 // unchanged.
                 Point lastMove = currentPosition - nextPosition;
-                int directX = lastMove.X;
-                int directY = lastMove.Y;
-                if (directX == -1)
+                if (lastMove.X == -1)
                 {
                     NezBomber.walkDirection = Actor.WalkRight;
                     NezBomber.localPlayer_Animation.flipX = true;
                 }
-                else if (directX == 1)
+                else if (lastMove.X == 1)
                 {
                     NezBomber.walkDirection = Actor.WalkLeft;
                     NezBomber.localPlayer_Animation.flipX = false;
                 }
-                else if (directY == 1)
+                else if (lastMove.Y == 1)
                 {
                     NezBomber.walkDirection = Actor.WalkUp;
                 }
-                else if (directY == -1)
+                else if (lastMove.Y == -1)
                 {
                     NezBomber.walkDirection = Actor.WalkDown;
                 }
