@@ -67,7 +67,7 @@ namespace NezBomber
 
             Vector2 playerPosition_Vec = NezBomber.localPlayer_Animation.transform.position;
 
-            Vector2 moveDirection = playerPosition_Vec;
+            Vector2 moveTarget = playerPosition_Vec;
             if (_breadthSearchPath != null && !NezBomber.isLocalPlayerDead)
             {
                 for (int i = 0; i < _breadthSearchPath.Count; i++)
@@ -92,7 +92,7 @@ namespace NezBomber
 					}
 					else
 					{
-						moveDirection = pathPointVector;
+						moveTarget = pathPointVector;
 						_nextTile = _breadthSearchPath[i];
 						break;
 					}
@@ -100,16 +100,15 @@ namespace NezBomber
                 }
             }
 
-            // moveDirection holds a target point, not a direction; it equals the player position
-            // when there is nothing to walk to.
-            if (moveDirection != playerPosition_Vec)
+            // moveTarget equals the player position when there is nothing to walk to.
+            if (moveTarget != playerPosition_Vec)
             {
-                Vector2 direction = moveDirection - playerPosition_Vec;
+                Vector2 direction = moveTarget - playerPosition_Vec;
                 direction.Normalize();
 
                 Point currentPosition = _tileMap.worldToTilePosition(playerPosition_Vec, true);
 
-                Point nextPosition = _tileMap.worldToTilePosition(moveDirection, true);
+                Point nextPosition = _tileMap.worldToTilePosition(moveTarget, true);
                 // Current minus next, so -1 in X means the next tile is to the right: (3,5) -
                 // (4,5) = (-1,0) gives WalkRight. A zero difference leaves walkDirection
                 // unchanged.
