@@ -49,8 +49,7 @@ namespace NezBomber
             for (int i = 0; i < _full_destructableListX.Count; i++)
             {
                 // Next(0, 4) returns 0 to 3, and only 0 keeps the cell.
-                int d = NezBomber.random.Next(0, 4);
-                if (d == 0)
+                if (NezBomber.random.Next(0, 4) == 0)
                 {
                     // X and Y are added together so the two output lists stay the same length and
                     // stay paired.
