@@ -72,7 +72,7 @@ namespace NezBomber
             _tileMap = Core.content.Load<TiledMap>("Maps/level1");
 
             TiledObjectGroup objectGroup = _tileMap.getObjectGroup("Spawn");
-            TiledObjectGroup _getDestructableObject = _tileMap.getObjectGroup("Destructables");
+            TiledObjectGroup _destructableObjectGroup = _tileMap.getObjectGroup("Destructables");
 
             Entity tiledEntity = createEntity("Level1-Map");
             tiledEntity.addComponent(new TiledMapComponent(_tileMap, "Walls"));
@@ -130,11 +130,11 @@ namespace NezBomber
                 tcpclnt.Close();
             }
 
-            List<TiledObject> _players = new List<TiledObject>();
-            _players.Add(objectGroup.objectWithName("playerSpawn1"));
-            _players.Add(objectGroup.objectWithName("playerSpawn2"));
-            _players.Add(objectGroup.objectWithName("playerSpawn3"));
-            _players.Add(objectGroup.objectWithName("playerSpawn4"));
+            List<TiledObject> _playerSpawns = new List<TiledObject>();
+            _playerSpawns.Add(objectGroup.objectWithName("playerSpawn1"));
+            _playerSpawns.Add(objectGroup.objectWithName("playerSpawn2"));
+            _playerSpawns.Add(objectGroup.objectWithName("playerSpawn3"));
+            _playerSpawns.Add(objectGroup.objectWithName("playerSpawn4"));
 
             #region ## INITIALIZE PLAYERS POSTIONS ##
 
@@ -147,7 +147,7 @@ namespace NezBomber
             Console.WriteLine();
 
             Console.WriteLine("Players client number is: {0}", _clientSetup.clientNumber);
-            TiledObject _clientSpawn = _players[_clientSetup.clientNumber];
+            TiledObject _clientSpawn = _playerSpawns[_clientSetup.clientNumber];
 
             Console.WriteLine();
 
@@ -160,11 +160,11 @@ namespace NezBomber
 
             Texture2D textureBrickDestructable = content.Load<Texture2D>("Graphics/Tiles/destructableBrick");
 
-            for (int i = 0; i < _getDestructableObject.objects.Length; i++)
+            for (int i = 0; i < _destructableObjectGroup.objects.Length; i++)
             {
                 if (_getBricks.bricksToDraw[i] == 1)
                 {
-                    Point spawnDestructablePoint = _tileMap.worldToTilePosition(_getDestructableObject.objects[i].position);
+                    Point spawnDestructablePoint = _tileMap.worldToTilePosition(_destructableObjectGroup.objects[i].position);
 
                     // Screen coordinates are placed into tile coordinates and saved into walls
                     destructableBricks.Add(spawnDestructablePoint);
@@ -174,7 +174,7 @@ namespace NezBomber
                     _brickNumber++;
                     brickEntity.tag = tagBrick;
                     brickEntity.addComponent(new Sprite(textureBrickDestructable));
-                    brickEntity.transform.position = new Vector2((_getDestructableObject.objects[i].position.X + (_tileMap.tileWidth /2)), _getDestructableObject.objects[i].position.Y + (_tileMap.tileHeight /2));
+                    brickEntity.transform.position = new Vector2((_destructableObjectGroup.objects[i].position.X + (_tileMap.tileWidth /2)), _destructableObjectGroup.objects[i].position.Y + (_tileMap.tileHeight /2));
                 }
 
             }
@@ -216,7 +216,7 @@ namespace NezBomber
             {
                 if (i != _clientSetup.clientNumber)
                 {
-                    _connectedSpawn = _players[i];
+                    _connectedSpawn = _playerSpawns[i];
                     Entity _challengerEntity = createEntity("Challenger" + i, new Vector2(_connectedSpawn.x + _tileMap.tileWidth / 2, _connectedSpawn.y + _tileMap.tileHeight / 2));
                     _challengerEntity.addComponent(new Nez.BoxCollider(_tileMap.tileWidth, _tileMap.tileHeight));
 
