@@ -269,9 +269,8 @@ namespace NezBomber
 
                     // Get LastBomb Reponse
                     object _response = bfmt.Deserialize(_lastBombStream);
-                    if (_response is NewBomb)
+                    if (_response is NewBomb _newBomb)
                     {
-                        NewBomb _newBomb = _response as NewBomb;
                         bombPoints.Add(new Point(_newBomb.x, _newBomb.y));
                         float tileOffsetX = _newBomb.x * (_tileMap.tileWidth) + (_tileMap.tileWidth * 0.5f);
                         float tileOffsetY = _newBomb.y * (_tileMap.tileHeight) + (_tileMap.tileHeight * 0.5f);
