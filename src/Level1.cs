@@ -166,7 +166,7 @@ namespace NezBomber
                 {
                     Point spawnDestructablePoint = _tileMap.worldToTilePosition(_destructableObjectGroup.objects[i].position);
 
-                    // Screen coordinates are placed into tile coordinates and saved into walls
+                    // Screen coordinates are placed into tile coordinates and saved into destructableBricks
                     destructableBricks.Add(spawnDestructablePoint);
 
                     // Draw Destructable Brick
